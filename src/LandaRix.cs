@@ -82,8 +82,8 @@ namespace LandaRix
                 // load. Next(0, 4) gives 0 to 3, and a result of 2 or 3 leaves the stock engine
                 // untouched, so half the possible values convert; for example, a result of 1
                 // carries on.
-                float num = new System.Random(gameObject.GetComponent<tosaveitemscript>().idInSave * 5).Next(0, 4);
-                if (num > 1)
+                int convertRoll = new System.Random(gameObject.GetComponent<tosaveitemscript>().idInSave * 5).Next(0, 4);
+                if (convertRoll > 1)
                     return;
 
                 engine = gameObject.GetComponent<enginescript>();
@@ -199,8 +199,8 @@ namespace LandaRix
                 // selects the 15.2L branch, while index 0, 5 or 9 reads 1 and falls through to the
                 // final else.
                 int seed = gameObject.GetComponent<tosaveitemscript>().idInSave - mainscript.M.seed;
-                int num1 = new System.Random(seed).Next(0, engineSpawn.Count);
-                if (engineSpawn[num1] == 2)
+                int sizeIndex = new System.Random(seed).Next(0, engineSpawn.Count);
+                if (engineSpawn[sizeIndex] == 2)
                 {
                     transform.localScale = new Vector3(0.863f, 0.863f, 0.863f);
                     // Scales fluid amounts in place on the existing objects, which is why this
@@ -224,7 +224,7 @@ namespace LandaRix
                     Text id = model.transform.Find("ID").GetComponentInChildren<Text>();
                     id.text = "C9";
                 }
-                else if (engineSpawn[num1] == 3)
+                else if (engineSpawn[sizeIndex] == 3)
                 {
                     transform.localScale = new Vector3(0.977f, 0.977f, 0.977f);
                     foreach (mainscript.fluid fluid in engine.FuelConsumption.fluids)
@@ -243,7 +243,7 @@ namespace LandaRix
                     Text id = model.transform.Find("ID").GetComponentInChildren<Text>();
                     id.text = "C13";
                 }
-                else if (engineSpawn[num1] == 4)
+                else if (engineSpawn[sizeIndex] == 4)
                 {
                     transform.localScale = new Vector3(1.09f, 1.09f, 1.09f);
                     foreach (mainscript.fluid fluid in engine.FuelConsumption.fluids)
@@ -262,7 +262,7 @@ namespace LandaRix
                     Text id = model.transform.Find("ID").GetComponentInChildren<Text>();
                     id.text = "C15";
                 }
-                else if (engineSpawn[num1] == 5)
+                else if (engineSpawn[sizeIndex] == 5)
                 {
                     transform.localScale = new Vector3(1.204f, 1.204f, 1.204f);
                     // This largest size triples the fluid amounts and multiplies maxC by 3.5, the
