@@ -96,7 +96,7 @@ namespace LandaRix
                 // Passing false keeps the prefab's transform local to TMove; the next two lines
                 // then zero it so the model sits exactly on TMove.
                 model = Instantiate(LandaRix.engine, engine.TMove, false);
-                model.transform.localPosition = new Vector3(0, 0, 0);
+                model.transform.localPosition = Vector3.zero;
                 model.transform.localEulerAngles = Vector3.zero;
 
                 // Reparents T to this object while keeping its world pose, so it no longer moves
