@@ -308,13 +308,11 @@ namespace LandaRix
             /// </summary>
             public void ApplySounds(enginescript Engine, string Name)
             {
-                AudioSource[] array = gameObject.GetComponentsInChildren<AudioSource>();
-                for (int j = 0; j < array.Length; j++)
+                foreach (AudioSource audioSource in gameObject.GetComponentsInChildren<AudioSource>())
                 {
-                    AudioSource audioSource = array[j];
                     // The null test comes first, so the parent's name is read only when a parent
                     // exists.
-                    if (!(audioSource.transform.parent == null) && !(audioSource.transform.parent.name != Name))
+                    if (audioSource.transform.parent != null && audioSource.transform.parent.name == Name)
                     {
                         if (audioSource.gameObject.name == "Rev")
                         {
